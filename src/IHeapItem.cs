@@ -1,0 +1,4 @@
+public interface IHeapItem<T> : System.IComparable<T>
+{
+    int HeapIndex { get; set; }
+}

@@ -1,0 +1,6 @@
+public enum NodeState
+{
+    Available,
+    Current,
+    Completed
+}
