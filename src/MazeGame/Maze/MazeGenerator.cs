@@ -83,6 +83,7 @@ namespace MazeGame.Maze
                 GameObject managerObj = new GameObject("GameManager");
                 gameManager = managerObj.AddComponent<GameManager>();
             }
+            gameManager.SetWinPanel(winPanel, winText);
         }
 
         private void Update()
