@@ -175,6 +175,8 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => tagName == TagManager.CheckTag(tag);
 
+        public static GameObject Find(string name) => Engine.live.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
+
         public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -1,0 +1,5 @@
+public static partial class Scenes
+{
+    public static void Game() { }
+    public static void Stage2() { }
+}

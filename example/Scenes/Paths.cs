@@ -1,0 +1,5 @@
+public static partial class Scenes
+{
+    public static void Pathfinding() { }
+    public static void Agents() { }
+}
