@@ -46,6 +46,7 @@ public class MazeTests
         Assert.Equal(new Vector3(9f, 9f), GameObject.Find("EndIndicator").transform.position);
         Vector3 low = Camera.main.WorldToScreenPoint(new Vector3(-1.5f, -1.5f)), high = Camera.main.WorldToScreenPoint(new Vector3(10.5f, 10.5f));
         Assert.True(low.x > 0f && low.y > 0f && high.x < 1920f && high.y < 1080f && high.y - low.y > 900f);
+        Assert.Equal(new Vector3(4.5f, 4.5f), Camera.main.transform.position);
 
         // Up the open corridor, then against the wall on its right, while the bot sets off.
         Transform bot = GameObject.Find("Bot_Original").transform;

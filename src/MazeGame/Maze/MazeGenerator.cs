@@ -113,8 +113,8 @@ namespace MazeGame.Maze
         
                 // Perfect center
                 Vector3 mazeCenter = new Vector3(
-                    (mazeWidth * cellSize * 0.5f),
-                    (MazeHeight * cellSize * 0.5f),
+                    ((mazeWidth - 1) * cellSize * 0.5f),
+                    ((MazeHeight - 1) * cellSize * 0.5f),
                     mainCamera.transform.position.z
                 );
                 mainCamera.transform.position = mazeCenter;
