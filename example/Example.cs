@@ -56,7 +56,8 @@ public static class Example
                 Click(rest);
                 break;
             case "type":
-                Type(words[1], words.Length > 2 ? words[2] : "");
+                // The text is kept as typed, spaces and all.
+                Type(words[1], line.TrimStart().Split(' ', 3).ElementAtOrDefault(2) ?? "");
                 break;
             case "wait":
                 for (int frames = (int)Math.Round(Number(words[1]) / FrameTime); frames > 0 && !Engine.quitRequested; frames--)

@@ -302,7 +302,7 @@ public class DungeonTests
         Assert.NotNull(GameObject.Find("NoticeBoard"));
         Assert.False(PlayerPrefs.HasKey("IsRestart"));
         Assert.False(next.interactable);
-        Play.Get<TMP_InputField>("NameInput").text = "   ";
+        Play.Do("type NameInput    ");
         Assert.False(next.interactable);
         Assert.Contains("Continue cannot be pressed", Play.Do("click Continue"));
         Assert.Equal(0f, Time.timeScale);
