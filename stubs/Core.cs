@@ -18,7 +18,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float deltaTime => Engine.inFixedStep ? fixedDeltaTime : unscaledDeltaTime * timeScale;
         public static float time => Engine.inFixedStep ? fixedTime : scaledTime;
@@ -27,13 +26,12 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime = unscaledDelta;
-            unscaledTime += unscaledDelta;
             scaledTime += unscaledDelta * timeScale;
         }
 
         internal static void Reset()
         {
-            scaledTime = fixedTime = unscaledTime = unscaledDeltaTime = 0f;
+            scaledTime = fixedTime = unscaledDeltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;
         }
@@ -185,22 +183,17 @@ namespace UnityEngine
 
         public static void InitState(int seed) => generator = new System.Random(seed);
         public static int Range(int minInclusive, int maxExclusive) => minInclusive < maxExclusive ? generator.Next(minInclusive, maxExclusive) : minInclusive;
-        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)generator.NextDouble() * (maxInclusive - minInclusive);
         public static float value => (float)generator.NextDouble();
     }
 
     public static class Mathf
     {
-        public const float Infinity = float.PositiveInfinity;
-
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int value) => Math.Abs(value);
         public static float Max(float a, float b) => Math.Max(a, b);
         public static int Max(int a, int b) => Math.Max(a, b);
-        public static float Min(float a, float b) => Math.Min(a, b);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Clamp01(float value) => Math.Clamp(value, 0f, 1f);
-        public static int Clamp(int value, int min, int max) => Math.Clamp(value, min, max);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static int FloorToInt(float f) => (int)Math.Floor(f);

@@ -97,7 +97,7 @@ namespace Cinemachine
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button }
+    public enum InputActionType { Value }
 
     public class InputActionMap
     {
