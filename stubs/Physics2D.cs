@@ -196,10 +196,11 @@ namespace UnityEngine
             }
             contacts = now;
 
+            Collider2D[] solids = all.Where(c => !c.isTrigger && !Moves(c.attachedRigidbody)).ToArray();
             foreach (Rigidbody2D body in bodies.Where(b => b.bodyType == RigidbodyType2D.Dynamic))
                 foreach (Collider2D a in all.Where(c => !c.isTrigger && c.attachedRigidbody == body))
-                    foreach (Collider2D b in all.Where(c => !c.isTrigger && !Moves(c.attachedRigidbody) && !Ignored(a, c)))
-                        PushOut(body, a, b);
+                    foreach (Collider2D b in solids)
+                        if (!Ignored(a, b)) PushOut(body, a, b);
 
             foreach (var (a, b) in entered)
             {
