@@ -1,9 +1,9 @@
 /*
  * Finds paths for PathRequestManager on the same object, with A* over a Grid laid across the
  * level. StartFindPath runs the search in a coroutine and reports back through
- * FinishedProcessingPath with the waypoints: the world positions of the path's nodes from start to
- * end. A start or end off the grid or on an unwalkable node, or an unreachable end, reports
- * success false.
+ * FinishedProcessingPath with the waypoints: the world positions of the path's nodes after the
+ * start, up to the end's node; a start in the end's node gives none. A start or end off the grid
+ * or on an unwalkable node, or an unreachable end, reports success false.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -100,7 +100,6 @@ public class Pathfinding : MonoBehaviour
             waypoints.Add(currentNode.worldPosition);
             currentNode = currentNode.parent;
         }
-        waypoints.Add(startNode.worldPosition);
         waypoints.Reverse();
         return waypoints.ToArray();
     }

@@ -3,7 +3,8 @@
  * finds the target and sends a first request to PathRequestManager. Update sends a fresh request
  * every pathUpdateInterval seconds, and OnPathFound restarts the FollowPath coroutine after each
  * successful result. Die and OnDisable set flags that every step checks, so a late callback or
- * coroutine frame never moves a dying unit.
+ * coroutine frame never moves a dying or disabled unit; OnEnable lets a unit that is not dying ask
+ * for paths again.
  */
 using System.Collections;
 using UnityEngine;
@@ -25,8 +26,8 @@ public class Unit : MonoBehaviour
     private Rigidbody2D rb;
     private Knockback knockback;
     /// <summary>
-    /// Set by OnDisable and by Die; once it is true, the unit makes no new path requests and no
-    /// moves.
+    /// Set by OnDisable and by Die, and cleared by OnEnable unless the unit is dying; while it is
+    /// true, the unit makes no new path requests and no moves.
     /// </summary>
     private bool isDestroyed;
     
@@ -38,6 +39,11 @@ public class Unit : MonoBehaviour
     private void Awake()
     {
         knockback = GetComponent<Knockback>();
+    }
+
+    private void OnEnable()
+    {
+        isDestroyed = isDying;
     }
 
     private void OnDisable()

@@ -232,6 +232,9 @@ public class DungeonTests
         Assert.True(unit.enabled);
         Assert.True(Play.Get<Rigidbody2D>("Enemy1").simulated);
         Assert.Equal(1f, Play.Get<Animator>("Enemy1").speed);
+        float frozen = Vector2.Distance(At("Enemy1").position, At("Player").position);
+        Play.Do("wait 0.5");
+        Assert.True(Vector2.Distance(At("Enemy1").position, At("Player").position) < frozen - 1f);
     }
 
     [Fact]
@@ -358,9 +361,9 @@ public class DungeonTests
         Assert.Equal(new[] { true, false, false }, results.Select(r => r.ok));
         Assert.All(results.Skip(1), r => Assert.Empty(r.path));
         Vector2[] around = results[0].path;
-        Assert.Equal(15, around.Length);
-        Assert.Equal(new Vector2(-5.5f, 0.5f), around[0]);
-        Assert.Equal(new Vector2(4.5f, 2.5f), around[14]);
+        Assert.Equal(14, around.Length);
+        Assert.DoesNotContain(new Vector2(-5.5f, 0.5f), around);
+        Assert.Equal(new Vector2(4.5f, 2.5f), around[13]);
         Assert.Contains(new Vector2(0.5f, 3.5f), around);
     }
 
