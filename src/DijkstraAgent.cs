@@ -93,7 +93,7 @@ public class DijkstraAgent : MonoBehaviour
             }
         }
 
-        return ReconstructPath(previousNodes, start, end);
+        return previousNodes.ContainsKey(end) ? ReconstructPath(previousNodes, start, end) : new List<MazeNode>(); // Empty if the end is unreachable
     }
 
     MazeNode GetNodeWithMinDistance(List<MazeNode> nodes, Dictionary<MazeNode, float> distances)

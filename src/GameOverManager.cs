@@ -27,10 +27,10 @@ public class GameOverManager : MonoBehaviour
     [SerializeField] private AudioClip gameOverSound;
 
     /// <summary>
-    /// Start runs once, while the object is first active, so when ShowGameOver reactivates it
-    /// later, the canvas group and button listeners are already in place.
+    /// Awake runs once, as the scene loads with the object active and before any Start hides it, so
+    /// when ShowGameOver reactivates it later, the canvas group and button listeners are in place.
     /// </summary>
-    private void Start()
+    private void Awake()
     {
         // Immediately deactivate the game over screen
         gameObject.SetActive(false);
@@ -136,7 +136,10 @@ public class GameOverManager : MonoBehaviour
         ResetGameState();
         
         // Ensure music starts right away
-        StageMusicManager.Instance.PlayStageMusic(1);
+        if (StageMusicManager.Instance != null)
+        {
+            StageMusicManager.Instance.PlayStageMusic(1);
+        }
         
         // This must come after ResetGameState, because its DeleteAll would erase the flag; Save
         // writes the flag to storage before the scene changes.
@@ -156,7 +159,7 @@ public class GameOverManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Removes the listeners added in Start so the buttons no longer call into this object after it
+    /// Removes the listeners added in Awake so the buttons no longer call into this object after it
     /// is destroyed.
     /// </summary>
     private void OnDestroy()

@@ -158,7 +158,7 @@ public class MazeGen : MonoBehaviour
 
                 if (IsInBounds(next) && !cameFrom.ContainsKey(next))
                 {
-                    if (maze[next.x, next.y] || next == end)
+                    if (maze[current.x + dir.x / 2, current.y + dir.y / 2] || next == end)
                     {
                         queue.Enqueue(next);
                         cameFrom[next] = current;

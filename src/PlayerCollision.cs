@@ -38,8 +38,8 @@ public class PlayerCollision : MonoBehaviour
     [SerializeField] private float blinkRate = 0.2f;
 
     [Header("Layer Settings")]
-    [SerializeField] private LayerMask playerLayer = 9;
-    [SerializeField] private LayerMask enemyLayer = 11;
+    [SerializeField] private int playerLayer = 9;
+    [SerializeField] private int enemyLayer = 11;
 
     [SerializeField] private float destroyDelay = 2f;
 
@@ -102,6 +102,15 @@ public class PlayerCollision : MonoBehaviour
 
         Physics2D.IgnoreLayerCollision(playerLayer, enemyLayer, false);
         isInvulnerable = false;
+    }
+
+    /// <summary>
+    /// GetHurt's coroutine dies with the object, so a window cut short by death or a scene load
+    /// switches the player and enemy contacts back on here.
+    /// </summary>
+    private void OnDestroy()
+    {
+        Physics2D.IgnoreLayerCollision(playerLayer, enemyLayer, false);
     }
 
     private System.Collections.IEnumerator BlinkEffect()

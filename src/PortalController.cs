@@ -2,10 +2,11 @@
  * Plays the portal reveal once all stars are collected. It freezes every Enemy-tagged object,
  * raises a Cinemachine virtual camera's priority to pan to the portal, and activates and opens the
  * portal. Then it pans back and unfreezes the enemies. The portalRevealed flag limits the sequence
- * to one run. PauseEnemies stores the enemies it froze, so ResumeEnemies restores exactly those
- * and skips any destroyed in between.
+ * to one run. PauseEnemies stores the enemies it froze and the scripts it turned off, so
+ * ResumeEnemies restores exactly those and skips any destroyed in between.
  */
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using Cinemachine;
 
@@ -33,6 +34,7 @@ public class PortalController : MonoBehaviour
     /// </summary>
     private int originalMainPriority;
     private GameObject[] enemies;
+    private List<MonoBehaviour> pausedScripts = new List<MonoBehaviour>();
     
     /// <summary>
     /// Hides the portal and drops the portal camera to priority 0, so the main camera is live from
@@ -69,6 +71,7 @@ public class PortalController : MonoBehaviour
             var scripts = enemy.GetComponents<MonoBehaviour>();
             foreach (var script in scripts)
             {
+                if (script.enabled) pausedScripts.Add(script);
                 script.enabled = false;
             }
 
@@ -103,7 +106,7 @@ public class PortalController : MonoBehaviour
                     var scripts = enemy.GetComponents<MonoBehaviour>();
                     foreach (var script in scripts)
                     {
-                        script.enabled = true;
+                        if (pausedScripts.Contains(script)) script.enabled = true;
                     }
 
                     // Resume physics

@@ -153,6 +153,7 @@ public class SkeletonJumpScare : MonoBehaviour
     void Die()
     {
         isDead = true;
+        CancelInvoke("StartRunning");
         rb.linearVelocity = Vector2.zero;
         rb.bodyType = RigidbodyType2D.Kinematic;
         animator.Play("Dead");

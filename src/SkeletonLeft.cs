@@ -154,6 +154,7 @@ public class SkeletonLeft : MonoBehaviour
     void Die()
     {
         isDead = true;
+        CancelInvoke("StartRunning");
         rb.linearVelocity = Vector2.zero;
         rb.bodyType = RigidbodyType2D.Kinematic;
         animator.Play("Dead");

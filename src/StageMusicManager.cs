@@ -2,7 +2,8 @@
  * Keeps one music player alive across scene loads and fades stage tracks in and out. The first
  * instance becomes Instance and survives scene loads; any later copy destroys itself.
  * PlayStageMusic cuts the current track and fades the chosen one in over fadeInDuration. StopMusic
- * fades out over fadeOutDuration and then restores the volume it started from.
+ * cuts any fade under way, fades out over fadeOutDuration and then restores the volume it started
+ * from.
  */
 using System.Collections;
 using UnityEngine;
@@ -65,6 +66,7 @@ public class StageMusicManager : MonoBehaviour
 
     public void StopMusic()
     {
+        StopAllCoroutines();
         StartCoroutine(FadeOutMusic());
     }
 

@@ -145,7 +145,7 @@ public class Unit : MonoBehaviour
                 currentWaypoint = path[targetIndex];
             }
 
-            if (!isDestroyed)
+            if (!isDestroyed && !knockback.GettingKnockedBack)
             {
                 transform.position = Vector2.MoveTowards(transform.position, currentWaypoint, speed * Time.deltaTime);
             }

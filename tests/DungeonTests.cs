@@ -185,7 +185,7 @@ public class DungeonTests
             knock = Math.Max(knock, enemy.position.x - last);
             last = enemy.position.x;
         }
-        Assert.True(knock > 0.8f);
+        Assert.True(knock > 1.3f);
         Assert.True(body == null);
         Assert.Equal(3, Health);
     }
@@ -241,6 +241,8 @@ public class DungeonTests
     public void EnteringTheOpenedPortalLoadsStage2()
     {
         Stage1();
+        Place("Enemy1", -5.5f, 0.5f);
+        Play.Do("wait 0.05");
         foreach (string star in new[] { "Star1", "Star2", "Star3" })
         {
             At("Player").position = At(star).position;
@@ -257,6 +259,12 @@ public class DungeonTests
         Assert.Equal("Stage2", SceneManager.GetActiveScene().name);
         Assert.Equal("Start", transition.currentState);
         Assert.Equal(new[] { "stage 2 music" }, Sounding(Music));
+
+        // The hit's invulnerability was cut short by the load; enemies hurt the player again.
+        Play.Do("click Return", "wait 1.2", "click Start", "wait 0.3", "click Continue");
+        Place("Enemy1", -5.5f, 0.5f);
+        Play.Do("wait 0.05");
+        Assert.Equal(2, Health);
     }
 
     [Fact]

@@ -103,6 +103,8 @@ public class PathTests
                 return n.x >= 0 && n.x < 13 && n.y >= 0 && n.y < 11 && !maze[n.x, n.y];
             });
             Assert.Equal(maze.Cast<bool>().Count(wall => !wall), open.Count);
+            // 30 cells joined by 29 openings and the two gaps, and more: the extra paths.
+            Assert.True(open.Count > 61);
             Assert.Contains(Gaps(maze, 10)[0], open);
             var tiles = gen.transform.Cast<Transform>().ToList();
             Assert.Equal(13 * 11, tiles.Count);

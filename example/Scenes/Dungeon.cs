@@ -38,7 +38,9 @@ public static partial class Scenes
         Add<PathRequestManager>(pathfinder);
         Add<Pathfinding>(pathfinder, ("gridWorldSize", new Vector2(20f, 12f)), ("nodeSize", 1f), ("unwalkableMask", wallMask));
 
-        // Made before HealthManager, so GameOverManager's Start hides it and wires the buttons.
+        // HealthManager comes first, so its Start hides the game-over screen before that screen's
+        // own Start could run.
+        GameObject health = Obj("HealthManager");
         GameObject gameOver = Obj("GameOver");
         Add<GameOverManager>(gameOver,
             ("restartButton", Button("Restart", gameOver.transform)),
@@ -46,7 +48,6 @@ public static partial class Scenes
             ("gameOverCanvasGroup", Add<CanvasGroup>(gameOver)),
             ("gameOverSound", Clip("game over", 2f)));
 
-        GameObject health = Obj("HealthManager");
         Sprite fullHeart = Art("full heart");
         Add<HealthManager>(health, ("gameOverUI", gameOver), ("fullHeart", fullHeart), ("emptyHeart", Art("empty heart")),
             ("hearts", new[] { Picture("Heart1", health.transform, fullHeart), Picture("Heart2", health.transform, fullHeart), Picture("Heart3", health.transform, fullHeart) }));
