@@ -81,24 +81,15 @@ namespace UnityEngine
         internal override Vector3 Extent(Vector2 scale) => Vector3.one * (2f * radius * Math.Max(scale.x, scale.y));
     }
 
-    public struct ContactPoint2D
-    {
-        public Vector2 normal;
-    }
-
     public class Collision2D
     {
-        private readonly ContactPoint2D contact;
-
-        internal Collision2D(Collider2D other, Vector2 normal)
+        internal Collision2D(Collider2D other)
         {
             collider = other;
-            contact = new ContactPoint2D { normal = normal };
         }
 
         public Collider2D collider { get; }
         public GameObject gameObject => collider.gameObject;
-        public ContactPoint2D GetContact(int index) => contact;
     }
 
     public struct RaycastHit2D
@@ -211,9 +202,8 @@ namespace UnityEngine
                 }
                 else
                 {
-                    Vector2 normal = (a.bounds.center - b.bounds.center).normalized;
-                    SendAll(a.gameObject, "OnCollisionEnter2D", new Collision2D(b, normal));
-                    SendAll(b.gameObject, "OnCollisionEnter2D", new Collision2D(a, -normal));
+                    SendAll(a.gameObject, "OnCollisionEnter2D", new Collision2D(b));
+                    SendAll(b.gameObject, "OnCollisionEnter2D", new Collision2D(a));
                 }
             }
         }

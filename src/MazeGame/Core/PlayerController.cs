@@ -60,7 +60,6 @@ namespace MazeGame.Core
         {
             if (collision.gameObject.CompareTag("Wall"))
             {
-                Vector2 normal = collision.GetContact(0).normal;
                 rb.linearVelocity = Vector2.zero;
             }
         }
