@@ -60,25 +60,25 @@ public class PathfindingVisualizer : MonoBehaviour
         bool foundStart = false;
         bool foundEnd = false;
 
-        // Find start point (leftmost open passage)
-        for (int y = 0; y < mazeGenerator.maze.GetLength(0); y++)
+        // Find start point (the open passage in the bottom row)
+        for (int x = 0; x < mazeGenerator.maze.GetLength(0); x++)
         {
-            if (!mazeGenerator.maze[y, 0])
+            if (!mazeGenerator.maze[x, 0])
             {
-                startPos = new Vector2Int(y, 0);
+                startPos = new Vector2Int(x, 0);
                 foundStart = true;
                 Debug.Log($"Found start at: {startPos}");
                 break;
             }
         }
 
-        // Find end point (rightmost open passage)
-        int width = mazeGenerator.maze.GetLength(1);
-        for (int y = 0; y < mazeGenerator.maze.GetLength(0); y++)
+        // Find end point (the open passage in the top row)
+        int height = mazeGenerator.maze.GetLength(1);
+        for (int x = 0; x < mazeGenerator.maze.GetLength(0); x++)
         {
-            if (!mazeGenerator.maze[y, width - 1])
+            if (!mazeGenerator.maze[x, height - 1])
             {
-                endPos = new Vector2Int(y, width - 1);
+                endPos = new Vector2Int(x, height - 1);
                 foundEnd = true;
                 Debug.Log($"Found end at: {endPos}");
                 break;
