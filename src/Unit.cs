@@ -201,7 +201,7 @@ public class Unit : MonoBehaviour
 			// and links each later waypoint to the one before it.
 			for (int i = targetIndex; i < path.Length; i ++) {
 				Gizmos.color = Color.black;
-				Gizmos.DrawCube((Vector3)path[i], Vector3.one);
+				Gizmos.DrawCube(path[i], Vector3.one);
 
 				if (i == targetIndex) {
 					Gizmos.DrawLine(transform.position, path[i]);
