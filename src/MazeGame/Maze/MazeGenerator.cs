@@ -100,13 +100,13 @@ namespace MazeGame.Maze
             if (mainCamera != null)
             {
                 // Maze extent including the border walls
-                float mazeSize = (mazeWidth + 2) * cellSize;
+                float mazeWidthSize = (mazeWidth + 2) * cellSize;
                 float mazeHeightSize = (mazeHeight + 2) * cellSize;
         
                 float padding = 1.1f;
                 float orthographicSize = Mathf.Max(
                     mazeHeightSize * 0.5f * padding,
-                    mazeSize * 0.5f * padding / mainCamera.aspect
+                    mazeWidthSize * 0.5f * padding / mainCamera.aspect
                 );
         
                 mainCamera.orthographicSize = orthographicSize;
