@@ -38,8 +38,8 @@ public static partial class Scenes
         Add<PathRequestManager>(pathfinder);
         Add<Pathfinding>(pathfinder, ("gridWorldSize", new Vector2(20f, 12f)), ("nodeSize", 1f), ("unwalkableMask", wallMask));
 
-        // HealthManager comes first, so its Start hides the game-over screen before that screen's
-        // own Start could run.
+        // HealthManager comes first, so its Start hides the game-over screen before anything on
+        // that screen starts; GameOverManager sets itself up in Awake.
         GameObject health = Obj("HealthManager");
         GameObject gameOver = Obj("GameOver");
         Add<GameOverManager>(gameOver,
